@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class RandomRotation : MonoBehaviour
+{
+    [SerializeField]
+    private float minRotation;
+    [SerializeField]
+    private float maxRotation;
+
+    void Start()
+    {
+        // Only the z angle is randomized; x and y keep their current world values.
+        transform.localRotation = Quaternion.Euler(new Vector3()
+        {
+            x = transform.eulerAngles.x,
+            y = transform.eulerAngles.y,
+            z = Random.Range(minRotation, maxRotation)
+        });
+    }
+}
