@@ -86,7 +86,7 @@ public class EventMenu : MonoBehaviour
         // Forces layout now so sizes are correct on the first frame after the entries are added.
         LayoutRebuilder.ForceRebuildLayoutImmediate(eventLayout);
 
-        PropertyTable[] eventData = GameManager.Singleton.EventData;
+        PropertyTable[] allEventData = GameManager.Singleton.EventData;
         foreach(PropertyTable set in tables)
         {
             if (!set["IsPreset"].AsBool)
@@ -102,7 +102,7 @@ public class EventMenu : MonoBehaviour
             // Applying a preset bans every event, then unbans only the preset's events, so events
             // outside it end banned.
             presetObject.GetComponentInChildren<Button>().onClick.AddListener(delegate {
-                foreach (PropertyTable table in eventData)
+                foreach (PropertyTable table in allEventData)
                     table["Banned"].AsBool = true;
 
                 foreach (string id in eventSets[closurePreset.ID])

@@ -24,7 +24,7 @@ public class ReferenceSheetController : MonoBehaviour
     /// Pausing sets timeScale to 0, so the sheet's animator must not rely on scaled time to animate
     /// in.
     /// </summary>
-    void ToggleSheet()
+    public void ToggleSheet()
     {
         // Reads the animator before the null checks below, so those checks never guard this call.
         if (!sheetAnimator.GetBool("In"))

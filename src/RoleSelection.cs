@@ -1,0 +1,1 @@
+public enum RoleSelection { Off, Balanced, Custom }
