@@ -344,6 +344,11 @@ public static class Frame
             if (c.started && !c.destroyed && Engine.Runs(c))
                 Engine.Call(c, "Update");
 
+        Action[] answers = Engine.nextFrame.ToArray();
+        Engine.nextFrame.Clear();
+        foreach (Action answer in answers)
+            answer();
+
         foreach (Coroutine co in Engine.coroutines.ToArray())
         {
             if (co.done) continue;
@@ -371,6 +376,7 @@ public static class Frame
         Engine.pendingStart.Clear();
         Engine.pendingDestroy.Clear();
         Engine.coroutines.Clear();
+        Engine.nextFrame.Clear();
         Engine.frame = 0;
         Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
         Time.timeScale = 1f;
@@ -385,6 +391,7 @@ internal static class Engine
     internal static readonly List<Component> pendingStart = new List<Component>();
     internal static readonly List<Object> pendingDestroy = new List<Object>();
     internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+    internal static readonly List<Action> nextFrame = new List<Action>(); // e.g. the store's answers
     internal static int frame;
 
     private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();

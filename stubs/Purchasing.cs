@@ -127,15 +127,20 @@ public static class UnityPurchasing
 
         public ProductCollection products { get; private set; }
 
+        /// <summary>Answers on the next frame, as a store answers later.</summary>
         public void InitiatePurchase(Product product)
         {
-            if (!ApprovePurchases)
+            bool approved = ApprovePurchases;
+            Engine.nextFrame.Add(() =>
             {
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                return;
-            }
-            product.hasReceipt = true;
-            listener.ProcessPurchase(new PurchaseEventArgs(product));
+                if (!approved)
+                {
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                product.hasReceipt = true;
+                listener.ProcessPurchase(new PurchaseEventArgs(product));
+            });
         }
 
         public T GetExtension<T>() where T : IStoreExtension => this is T extension ? extension : default(T);

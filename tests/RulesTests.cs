@@ -210,6 +210,9 @@ public class SaveAndTextTests
         Assert.Equal(new[] { "ann", "bob", "cid", "dan", "eve" }, SaveData.Singleton.config.lastPlayerList);
         SavedStats stats = SaveData.Singleton.stats;
         Assert.Equal((2, 1, 1), (stats.timesLaunched, stats.gamesStarted, stats.gamesPlayed));
+
+        Host.Run("start");
+        Assert.Equal(new[] { "Ann", "Bob", "Cid", "Dan", "Eve" }, game.GetPlayers().Select(player => player.playerName));
     }
 
     [Fact]
