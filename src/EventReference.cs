@@ -66,6 +66,7 @@ public class EventReference : MonoBehaviour
                 PropertyTable hiddenEventTable = new PropertyTable("Hidden");
                 hiddenEventTable["Name"].AsString = Localizer.Singleton.GetString("HiddenEventTitle");
                 hiddenEventTable["Description"].AsString = Localizer.Singleton.GetString("HiddenEventDescription");
+                hiddenEventTable["Hidden"].AsBool = true;
                 eventDeck.Insert(0, hiddenEventTable);
 
                 GameObject spacerObject = Instantiate(spacer);

@@ -16,22 +16,16 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
-        /// <summary>Stand-in only: whether SetTrigger was called (and not reset).</summary>
+        /// <summary>Stand-in only: whether SetTrigger was called.</summary>
         public bool IsTriggerSet(string name) => triggers.Contains(name);
     }
 
-    /// <summary>Plays nothing; counts the clips it was asked to play.</summary>
+    /// <summary>Plays nothing.</summary>
     public class AudioSource : Behaviour
     {
         public bool mute;
-        /// <summary>Stand-in only: number of PlayOneShot calls with a clip.</summary>
-        public int playCount { get; private set; }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-            if (clip != null) playCount++;
-        }
+        public void PlayOneShot(AudioClip clip) { }
     }
 
     public class AudioClip : Object { }
@@ -89,10 +83,7 @@ namespace UnityEngine
         public static void OpenURL(string url) => Console.WriteLine("Open URL: " + url);
     }
 
-    public class AsyncOperation
-    {
-        public bool isDone => true;
-    }
+    public class AsyncOperation { }
 }
 
 namespace UnityEngine.SceneManagement

@@ -90,17 +90,12 @@ public sealed class GameObject : Object
     internal bool active = true;
     private readonly Transform ownTransform;
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name)
     {
         this.name = name;
         ownTransform = new RectTransform();
         Engine.Attach(this, ownTransform);
         Engine.objects.Add(this);
-    }
-    public GameObject(string name, params Type[] components) : this(name)
-    {
-        foreach (Type t in components) AddComponent(t);
     }
 
     public Transform transform => ownTransform;
@@ -239,10 +234,6 @@ public class Transform : Component, IEnumerable
         if (parent != null) parent.children.Add(this);
         if (!was && gameObject.activeInHierarchy) Engine.AwakeTree(gameObject);
     }
-    public void DetachChildren()
-    {
-        foreach (Transform child in children.ToArray()) child.SetParent(null);
-    }
 
     /// <summary>Direct child by name; "a/b" walks down a path.</summary>
     public Transform Find(string path)
@@ -293,11 +284,6 @@ public class Behaviour : Component
 public class MonoBehaviour : Behaviour
 {
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-    public void StopAllCoroutines()
-    {
-        foreach (Coroutine co in Engine.coroutines.ToArray())
-            if (co.owner == this) Engine.Finish(co);
-    }
 }
 
 public sealed class Coroutine
@@ -306,7 +292,6 @@ public sealed class Coroutine
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal int frame;
     internal float until;
-    internal Coroutine waitFor;
     internal bool done;
 }
 
@@ -327,7 +312,6 @@ public static class Frame
         Time.unscaledDeltaTime = seconds;
         Time.deltaTime = seconds * Time.timeScale;
         Time.time += Time.deltaTime;
-        Time.unscaledTime += seconds;
         Engine.frame++;
 
         Component[] starts = Engine.pendingStart.ToArray();
@@ -353,7 +337,7 @@ public static class Frame
         {
             if (co.done) continue;
             if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) Engine.Finish(co);
-            else if (Engine.frame > co.frame && Time.time >= co.until && (co.waitFor == null || co.waitFor.done)) Engine.Advance(co);
+            else if (Engine.frame > co.frame && Time.time >= co.until) Engine.Advance(co);
         }
 
         Engine.FlushDestroys();
@@ -378,7 +362,7 @@ public static class Frame
         Engine.coroutines.Clear();
         Engine.nextFrame.Clear();
         Engine.frame = 0;
-        Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+        Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0f;
         Time.timeScale = 1f;
         Input.mousePosition = Vector3.zero;
     }
@@ -476,7 +460,6 @@ internal static class Engine
                 if (yielded is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.frame = frame;
                 co.until = yielded is WaitForSeconds wait ? Time.time + wait.seconds - 1e-4f : float.NegativeInfinity;
-                co.waitFor = yielded as Coroutine;
                 return;
             }
         }

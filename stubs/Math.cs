@@ -10,7 +10,6 @@ public struct Vector2
 
     public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-    public static Vector2 zero => new Vector2(0f, 0f);
     public static Vector2 one => new Vector2(1f, 1f);
 
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
@@ -39,7 +38,6 @@ public struct Vector3
 
     public static Vector3 zero => new Vector3(0f, 0f, 0f);
     public static Vector3 one => new Vector3(1f, 1f, 1f);
-    public static Vector3 up => new Vector3(0f, 1f, 0f);
     public static Vector3 down => new Vector3(0f, -1f, 0f);
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -66,7 +64,6 @@ public struct Quaternion
 
     public static Quaternion identity => new Quaternion();
     public static Quaternion Euler(Vector3 euler) => new Quaternion { angles = euler };
-    public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
 
     /// <summary>Each angle in [0, 360), as Unity reports them.</summary>
     public Vector3 eulerAngles
@@ -90,8 +87,6 @@ public struct Color
     public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
     public static Color white => new Color(1f, 1f, 1f, 1f);
-    public static Color black => new Color(0f, 0f, 0f, 1f);
-    public static Color clear => new Color(0f, 0f, 0f, 0f);
 
     public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
 }
@@ -105,9 +100,7 @@ public static class Mathf
     public static int Max(int a, int b) => a > b ? a : b;
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
-    public static float Sign(float f) => f >= 0f ? 1f : -1f;
     public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
 
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     public static float Clamp01(float value) => Clamp(value, 0f, 1f);
@@ -177,7 +170,6 @@ public static class Time
 {
     public static float time { get; internal set; }
     public static float deltaTime { get; internal set; }
-    public static float unscaledTime { get; internal set; }
     public static float unscaledDeltaTime { get; internal set; }
     public static float timeScale { get; set; } = 1f;
 }
@@ -193,6 +185,5 @@ public static class Debug
 {
     public static void Log(object message) => Console.Error.WriteLine(message);
     public static void LogFormat(string format, params object[] args) => Console.Error.WriteLine(format, args);
-    public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
     public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
 }

@@ -135,6 +135,7 @@ public class MenuTests
         Assert.Contains("Text: " + Text("BuyErrorTitle"), shown);
         Assert.Contains("Price: " + Text("PricePlaceholder"), shown);
         Assert.Contains("(input blocked)", shown);
+        Assert.DoesNotContain("RestoreButton", shown);
         Assert.False(game.HasBoughtPack("Pack01"));
 
         Host.Run("click ErrorCloser");
