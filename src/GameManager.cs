@@ -140,7 +140,11 @@ public class GameManager : MonoBehaviour
         requestedScreen = null;
 
         if (currentScreen != null)
+        {
+            // Deactivated first, so the old screen's Update can't request a screen again this frame.
+            currentScreen.SetActive(false);
             Destroy(currentScreen);
+        }
 
         currentScreen = Instantiate(prefab, screenParent);
         currentScreen.name = prefab.name;
@@ -215,7 +219,8 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Starts a round with the given names, or returns false and changes nothing when the count is
-    /// out of range, the pack for a large table is not bought or no event is enabled.
+    /// out of range, the pack for a large table is not bought or no public event is enabled (hidden
+    /// ones are capped below the table's size and go to one player each, so someone would get none).
     /// </summary>
     public bool StartGame(string[] names)
     {
@@ -223,7 +228,7 @@ public class GameManager : MonoBehaviour
 
         if (playerNames.Length < Globals.MIN_PLAYERS || playerNames.Length > Globals.MAX_PLAYERS ||
             playerNames.Length > Globals.FREE_MAX_PLAYERS && !HasBoughtPack("Pack01") ||
-            !EventData.Any(IsEventEnabled))
+            !EventData.Any(e => IsEventEnabled(e) && !e["Hidden"].AsBool))
         {
             return false;
         }
@@ -270,11 +275,10 @@ public class GameManager : MonoBehaviour
         activePlayerIndex = 0;
         activePlayer = players[0];
 
+        // Destroyed as EventReference clears its list, and detached so the new entries number from 1.
         foreach (Transform entry in overviewList)
-        {
-            entry.SetParent(null);
             Destroy(entry.gameObject);
-        }
+        overviewList.DetachChildren();
         foreach (Player player in players)
         {
             GameObject entry = Instantiate(playerEventEntry, overviewList);
@@ -323,7 +327,8 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Builds the deck from the enabled events, at most one per player and a capped number of
-    /// hidden ones, then deals it out in random order, starting over when it runs short.
+    /// hidden ones, then deals it out in random order; when it runs short only its public events go
+    /// round again, so each hidden event goes to one player at most.
     /// </summary>
     private void DealEvents()
     {
@@ -346,12 +351,14 @@ public class GameManager : MonoBehaviour
             EventDeck.Add(eventData);
         }
 
+        PropertyTable[] publicEvents = EventDeck.Where(e => !e["Hidden"].AsBool).ToArray();
         int next = 0;
         foreach (Player player in GetRandomizedPlayerList())
         {
             for (int tries = 0; tries < EventDeck.Count; tries++)
             {
-                PropertyTable eventData = EventDeck[next++ % EventDeck.Count];
+                PropertyTable eventData = next < EventDeck.Count ? EventDeck[next] : publicEvents[(next - EventDeck.Count) % publicEvents.Length];
+                next++;
                 if (player.CanGetEvent(eventData))
                 {
                     player.GiveEvent(eventData);
@@ -434,12 +441,12 @@ public class GameManager : MonoBehaviour
 
     public int GetApparentFactionCount(Faction faction)
     {
-        return players.Count(player => player.CheckFaction() == faction);
+        return players.Count(player => player != activePlayer && player.CheckFaction() == faction);
     }
 
     public int GetApparentInitialTeamCount(Faction faction)
     {
-        return players.Count(player => player.CheckInitialFaction() == faction);
+        return players.Count(player => player != activePlayer && player.CheckInitialFaction() == faction);
     }
 
     public void VoteForPlayer(Player forPlayer, Player fromPlayer = null)

@@ -34,7 +34,6 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset() : this(string.Empty) { }
         public TextAsset(string text) => this.text = text;
         public string text { get; private set; }
     }
@@ -45,12 +44,15 @@ namespace UnityEngine
 
         /// <summary>
         /// A TextAsset from the build output's Resources/ folder (path.json, .txt, .bytes or the
-        /// exact path); null for any other type or when no file is there.
+        /// exact path), or a Sprite named after path.png there; null for any other type or when no
+        /// file is there.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+            if (systemTypeInstance.IsAssignableFrom(typeof(Sprite)))
+                return File.Exists(Path.Combine(root, path + ".png")) ? new Sprite { name = Path.GetFileName(path) } : null;
+            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (string extension in new[] { ".json", ".txt", ".bytes", "" })
             {
                 string file = Path.Combine(root, path + extension);

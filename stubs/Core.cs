@@ -143,7 +143,7 @@ public sealed class GameObject : Object
         return found.ToArray();
     }
 
-    /// <summary>Self first, then children depth-first in sibling order; active objects only unless includeInactive.</summary>
+    /// <summary>Self first (always searched), then children depth-first in sibling order; active children only unless includeInactive.</summary>
     public T GetComponentInChildren<T>(bool includeInactive = false)
     {
         T[] found = GetComponentsInChildren<T>(includeInactive);
@@ -152,14 +152,14 @@ public sealed class GameObject : Object
     public T[] GetComponentsInChildren<T>(bool includeInactive = false)
     {
         List<T> found = new List<T>();
-        Collect(this, includeInactive, found);
+        Collect(this, true, found, includeInactive);
         return found.ToArray();
     }
-    private static void Collect<T>(GameObject go, bool includeInactive, List<T> found)
+    private static void Collect<T>(GameObject go, bool self, List<T> found, bool includeInactive)
     {
-        if (!includeInactive && !go.activeInHierarchy) return;
+        if (!self && !includeInactive && !go.activeInHierarchy) return;
         foreach (Component c in go.components) if (c is T t) found.Add(t);
-        foreach (Transform child in go.ownTransform.children) Collect(child.gameObject, includeInactive, found);
+        foreach (Transform child in go.ownTransform.children) Collect(child.gameObject, false, found, includeInactive);
     }
 
     public T GetComponentInParent<T>()
@@ -225,6 +225,10 @@ public class Transform : Component, IEnumerable
         for (Transform t = this; t != null; t = t.parentTransform) if (t == parent) return true;
         return false;
     }
+    public void DetachChildren()
+    {
+        foreach (Transform child in children.ToArray()) child.SetParent(null);
+    }
     public void SetParent(Transform parent) => SetParent(parent, true);
     public void SetParent(Transform parent, bool worldPositionStays)
     {
@@ -260,8 +264,12 @@ public class Transform : Component, IEnumerable
     public void SetAsFirstSibling() => SetSiblingIndex(0);
     public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-    /// <summary>Enumerates a snapshot, so children may be moved or destroyed meanwhile.</summary>
-    public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+    /// <summary>By index, as Unity does: a child detached during the loop makes the next one skipped.</summary>
+    public IEnumerator GetEnumerator()
+    {
+        for (int i = 0; i < children.Count; i++)
+            yield return children[i];
+    }
 }
 
 public class RectTransform : Transform

@@ -12,11 +12,7 @@ public struct Vector2
 
     public static Vector2 one => new Vector2(1f, 1f);
 
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
     public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => a * d;
-    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
     public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
     {
@@ -41,16 +37,7 @@ public struct Vector3
     public static Vector3 down => new Vector3(0f, -1f, 0f);
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-    public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => a * d;
-    public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-    {
-        t = Mathf.Clamp01(t);
-        return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-    }
 
     public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
 }
@@ -99,7 +86,6 @@ public static class Mathf
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
     public static float Min(float a, float b) => a < b ? a : b;
-    public static int Min(int a, int b) => a < b ? a : b;
     public static int FloorToInt(float f) => (int)Math.Floor(f);
 
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
@@ -109,11 +95,6 @@ public static class Mathf
     public static bool Approximately(float a, float b)
     {
         return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-    }
-
-    public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-    {
-        return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
     }
 
     /// <summary>
@@ -176,8 +157,8 @@ public static class Time
 
 public static class Input
 {
-    /// <summary>Set by the host's pointer (stand-in only setter).</summary>
-    public static Vector3 mousePosition { get; set; }
+    /// <summary>The host's clicks carry no pointer position, so this stays at zero (the frame reset sets it).</summary>
+    public static Vector3 mousePosition { get; internal set; }
 }
 
 /// <summary>Writes to standard error.</summary>

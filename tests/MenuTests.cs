@@ -40,11 +40,12 @@ public class MenuTests
         Assert.StartsWith("Nothing named", Host.Run("click EventMenu/BanButton"));
 
         Host.Run("click EventMenu/Swap");
-        Assert.Contains("SelectedImage: (dimmed)", Host.Run("show EventMenu"));
+        Assert.Contains("SelectedImage: [Swap] (dimmed)", Host.Run("show EventMenu"));
         Find<EventMenu>().ToggleSelectedEventBan();
         Assert.Contains("BuyButtonLabel: " + Text("BuyButton"), Host.Run("show"));
 
         game.AddBoughtPack("Pack01");
+        Host.Run("click EventMenuTab");
         Host.Run("click EventMenu/Brig");
         Host.Run("click EventMenu/BanButton");
         Assert.True(game.GetEventData("Brig")["Banned"].AsBool);
@@ -75,7 +76,7 @@ public class MenuTests
         Assert.Contains("BuyButtonLabel", Host.Run("show"));
 
         game.AddBoughtPack("Pack01");
-        Assert.Contains("BanButtonLabel: " + Text("EventDisable"), Host.Run("wait 0.1") + Host.Run("show RolesMenu"));
+        Assert.Contains("BanButtonLabel: " + Text("EventDisable"), Host.Run("click RolesMenuTab"));
         Host.Run("click RolesMenu/BanButton");
         Assert.True(premium["Banned"].AsBool);
         Host.Run("click Balanced");
@@ -94,7 +95,7 @@ public class MenuTests
         Assert.True(game.StartGame(new[] { "ann", "bob", "cid", "dan", "eve", "fay", "gus", "hal", "ivy" }));
         Host.Wait(0.5f);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<RolesReference>());
-        string deck = Host.Run("show EventReferencePanel");
+        string deck = Host.Run("click EventReferenceTab");
         string afterBanner = deck.Substring(deck.IndexOf("Banner: " + Text("HiddenEventTitle")));
         foreach (PropertyTable eventData in game.EventDeck)
             Assert.Equal(eventData["Hidden"].AsBool, afterBanner.Contains("Name: " + eventData["Name"].AsString));
@@ -103,7 +104,7 @@ public class MenuTests
         game.RoleData.First(role => role.ID == "LoyalRed")["Banned"].AsBool = true;
         Assert.True(game.StartGame(new[] { "ann", "bob", "cid", "dan", "eve" }));
         Host.Wait(0.5f);
-        string roles = Host.Run("show RolesReferencePanel");
+        string roles = Host.Run("click RolesReferenceTab");
         Assert.DoesNotContain(game.RoleData.First(role => role.ID == "LoyalRed")["Name"].AsString, roles);
         Assert.Contains(game.RoleData.First(role => role.ID == "LoyalBlue")["Name"].AsString, roles);
         int tiles = Host.Run("show EventReferencePanel").Split('\n').Count(line => line.StartsWith("  Name: "));
@@ -126,6 +127,7 @@ public class MenuTests
     public void ADeclinedPurchaseBlocksInputUntilTheErrorCloses()
     {
         GameManager game = TestGame.Launch();
+        Host.Run("click EventMenuTab");
         Host.Run("click EventMenu/BuyDescription");
         Find<BuyPackPopup>().BuyPack();
         Assert.Contains("BuyButtonLabel: " + Text("BuyButtonWaiting"), Host.Run("show BuyPackPopup"));
@@ -148,8 +150,9 @@ public class MenuTests
         GameManager game = TestGame.Launch();
         UnityPurchasing.ApprovePurchases = true;
         UnityPurchasing.PriceString = "2.00";
-        Host.Run("click EventMenu/BuyDescription");
-        Assert.Contains("Price: 2.00", Host.Run("click BuyButton"));
+        Host.Run("click EventMenuTab");
+        Assert.Contains("Price: 2.00", Host.Run("click EventMenu/BuyDescription"));
+        Host.Run("click BuyButton");
         string shown = Host.Run("show");
         Assert.Contains("Text: " + Text("BuyPostText"), shown);
         Assert.DoesNotContain("(input blocked)", shown);

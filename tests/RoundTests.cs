@@ -147,18 +147,38 @@ public class EventScreenTests
         Assert.Contains("infoText: " + game.GetEventData("LastEvent")["Name"].AsString, Host.Run("show"));
     }
 
+    /// <summary>
+    /// Ann and whoever else is named seem Red, the others Blue.
+    /// </summary>
+    static void SeemRed(GameManager game, params Player[] reds)
+    {
+        foreach (Player player in game.GetPlayers())
+            player.SetApparentFaction(player == Ann || reds.Contains(player) ? Faction.Red : Faction.Blue);
+    }
+
     [Fact]
-    public void PairsAreChosenByTheirSides()
+    public void PairsAreChosenAmongTheOtherPlayers()
     {
         GameManager game = TestGame.StartWithOnly("OneOfTwo");
+        SeemRed(game);
+        TestGame.Advance("OneOfTwo");
+        Assert.Contains("Targets: " + game.GetEventData("OneOfTwo")["AllSameTeamTarget"].AsString, Host.Run("show"));
+
+        game = TestGame.StartWithOnly("OneOfTwo");
+        SeemRed(game, Bob);
         TestGame.Advance("OneOfTwo");
         Assert.NotEqual(game.targetPlayer.CheckFaction(), game.targetPlayer2.CheckFaction());
         Assert.Contains("Targets: " + game.targetPlayer.playerName + " / " + game.targetPlayer2.playerName, Host.Run("show"));
 
-        game = TestGame.StartWithOnly("TwoFriends");
-        TestGame.Advance("TwoFriends");
-        Assert.Equal(game.targetPlayer.CheckInitialFaction(), game.targetPlayer2.CheckInitialFaction());
-        Assert.DoesNotContain(Ann, new[] { game.targetPlayer, game.targetPlayer2 });
+        // Ann's side has one other member, so the friends are two of the three Blues.
+        for (int seed = 1; seed <= 4; seed++)
+        {
+            game = TestGame.StartWithOnly("TwoFriends", seed);
+            SeemRed(game, Bob);
+            TestGame.Advance("TwoFriends");
+            Assert.NotSame(game.targetPlayer, game.targetPlayer2);
+            Assert.All(new[] { game.targetPlayer, game.targetPlayer2 }, player => Assert.Equal(Faction.Blue, player.CheckInitialFaction()));
+        }
     }
 
     [Fact]
@@ -184,6 +204,18 @@ public class EventScreenTests
         game.voteKilledPlayer = Ann;
         Assert.True(Ann.HasWon());
         Assert.Contains("Strain", Ann.StatusEffects);
+    }
+
+    [Fact]
+    public void ALoyalPlayerGetsNoChoiceFromDefect()
+    {
+        GameManager game = TestGame.StartWithOnly("Defect");
+        Ann.AddStatusEffect("Loyal");
+        Faction before = Ann.playerFaction;
+        TestGame.Advance("Defect");
+        Assert.Contains("Instructions: " + game.GetEventData("Defect")["InstructionsLoyalist"].AsString, Host.Run("show"));
+        Host.Run("tap");
+        Assert.Equal(before, Ann.playerFaction);
     }
 
     [Fact]
@@ -223,6 +255,8 @@ public class VoteAndResultTests
     {
         GameManager game = TestGame.StartWithOnly("Confirm");
         arrange(game);
+        List<string> opened = new List<string>();
+        game.PostScreenInit += () => opened.Add(TestGame.Screen());
         TestGame.Advance("VoteStartScreen");
         Assert.Contains("eventName: 1. " + game.GetEventData("Confirm")["Name"].AsString, Host.Run("show"));
         foreach (Player voter in game.GetPlayers())
@@ -232,6 +266,8 @@ public class VoteAndResultTests
             Host.Run(voter.playerName == "Bob" ? "pick Ann" : "pick Bob");
             Host.Run("tap");
         }
+        // Each screen is opened and initialised once: no screen follows itself.
+        Assert.DoesNotContain(opened.Skip(1).Zip(opened, (next, previous) => next == previous), same => same);
         return game;
     }
 
@@ -293,5 +329,10 @@ public class VoteAndResultTests
         Host.Run("wait 10");
         Host.Run("hold Restart");
         Assert.Equal("StartScreen", TestGame.Screen());
+
+        Host.Run("start Fay Gus Hal Ivy Jon");
+        Text[] overview = TestGame.Get<Transform>(GameManager.Singleton, "overviewList").GetComponentsInChildren<Text>();
+        Assert.Equal(new[] { "- Fay", "- Gus", "- Hal", "- Ivy", "- Jon" }, overview.Where(text => text.text.StartsWith("- ")).Select(text => text.text));
+        Assert.StartsWith("1. ", overview.First(text => char.IsDigit(text.text[0])).text);
     }
 }

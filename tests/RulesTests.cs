@@ -62,12 +62,16 @@ public class SeedingTests
         Assert.All(game.GetPlayers(), player => Assert.Contains(player.GetLastEvent(), game.EventDeck));
         Assert.Equal(9, game.GetPlayers().Select(player => player.GetLastEvent()).Distinct().Count());
 
-        // With fewer enabled events than players the deck is dealt again from its start.
+        // With fewer enabled events than players only the deck's public events go round again, so a
+        // hidden one reaches one player; with no public event someone would get none.
         foreach (PropertyTable eventData in game.EventData)
-            eventData["Banned"].AsBool = eventData.ID != "Brig" && eventData.ID != "Power";
+            eventData["Banned"].AsBool = eventData.ID != "Brig" && eventData.ID != "Infatuation";
         Assert.True(game.StartGame(Five));
         Assert.Equal(2, game.EventDeck.Count);
-        Assert.All(game.GetPlayers(), player => Assert.Contains(player.GetLastEvent().ID, new[] { "Brig", "Power" }));
+        Assert.Equal(1, game.GetPlayers().Count(player => player.GetLastEvent().ID == "Infatuation"));
+        Assert.Equal(4, game.GetPlayers().Count(player => player.GetLastEvent().ID == "Brig"));
+        game.GetEventData("Brig")["Banned"].AsBool = true;
+        Assert.False(game.StartGame(Five));
     }
 
     [Fact]
