@@ -372,7 +372,6 @@ public static class Frame
         Engine.frame = 0;
         Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0f;
         Time.timeScale = 1f;
-        Input.mousePosition = Vector3.zero;
     }
 }
 

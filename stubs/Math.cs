@@ -157,8 +157,8 @@ public static class Time
 
 public static class Input
 {
-    /// <summary>The host's clicks carry no pointer position, so this stays at zero (the frame reset sets it).</summary>
-    public static Vector3 mousePosition { get; internal set; }
+    /// <summary>The host's clicks carry no pointer position, so this is always zero.</summary>
+    public static Vector3 mousePosition => Vector3.zero;
 }
 
 /// <summary>Writes to standard error.</summary>
