@@ -23,7 +23,7 @@ public class Defect : Event
 	public override void Init()
 	{
 		// Loyal players get their own text, the choice buttons are hidden and the image is shown;
-		// a random selection is still made below, so Continue may still run the defect branch.
+		// a random selection is still made below, but Continue ignores it for them.
 		if (GameManager.Singleton.activePlayer.HasStatusEffect("Loyal"))
 		{
 			instructions = eventData["InstructionsLoyalist"].AsString;
@@ -83,7 +83,7 @@ public class Defect : Event
 
 	public override void Continue()
 	{
-		if (defect)
+		if (defect && !GameManager.Singleton.activePlayer.HasStatusEffect("Loyal"))
 		{
 		
 			if (GameManager.Singleton.activePlayer.playerFaction == Faction.Red)

@@ -42,7 +42,8 @@ public class EventReference : MonoBehaviour
             // The indicator is moved out first so destroying the old entries does not destroy it.
             selectedIndicator.transform.SetParent(transform, false);
             foreach (Transform child in eventListParent)
-                Destroy(child.gameObject);
+                if (child.gameObject != selectedIndicator)
+                    Destroy(child.gameObject);
 
             selectedEvent = null;
             // Replaced, not cleared, so lookups never hit entries destroyed this frame.

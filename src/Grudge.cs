@@ -14,8 +14,9 @@ public class Grudge : Event
 		int randomIndex = Mathf.FloorToInt(Random.value * (players.Length - 1));
 
 		// Steps forward with wraparound until it finds a player who is neither active nor
-		// Ambassador; if no such player exists, this never ends.
-		for (; players[randomIndex] == GameManager.Singleton.activePlayer || players[randomIndex].HasStatusEffect("Ambassador"); randomIndex = (randomIndex + 1) % players.Length); //attempted to make it so that it wont pick the current player or the ambassador 
+		// Ambassador; after a full round without one, an Ambassador is taken.
+		int steps = 0;
+		for (; players[randomIndex] == GameManager.Singleton.activePlayer || players[randomIndex].HasStatusEffect("Ambassador") && steps < players.Length; randomIndex = (randomIndex + 1) % players.Length, steps++); //attempted to make it so that it wont pick the current player or the ambassador 
 
 		Player targetPlayer = players[randomIndex];
 

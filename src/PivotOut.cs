@@ -74,7 +74,7 @@ public class PivotOut : MonoBehaviour
                 new Vector2(rTransform.pivot.x, pivotValue);
 
         // Stays active while going in or still travelling; deactivates only once an outgoing slide
-        // has reached inPosition.
-        gameObject.SetActive(isIn || !Mathf.Approximately(pivotValue, inPosition));
+        // has reached outPosition.
+        gameObject.SetActive(isIn || !Mathf.Approximately(pivotValue, outPosition));
     }
 }

@@ -49,7 +49,7 @@ public class PlayerPickerOrientation : MonoBehaviour
         {
             // In grid mode indices pair up (0,1 → 0; 2,3 → 2 …); pairs whose value is not a
             // multiple of 4 are mirrored, e.g. indices 2 and 3.
-            int gridX = transform.GetSiblingIndex() + 1;
+            int gridX = transform.GetSiblingIndex();
             int gridY = gridX % 2 == 0 ? gridX : gridX - 1;
 
             if (gridY % 4 != 0)

@@ -198,7 +198,7 @@ public class PullTab : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             startPosition = orientation == Orientation.Horizontal ?
             target.anchoredPosition.x : target.anchoredPosition.y;
             pointerDown = true;
-            pointerDownTime = Time.time;
+            pointerDownTime = Time.unscaledTime;
 
             if (sortFrontOnPull)
                 target.SetAsLastSibling();
@@ -229,7 +229,7 @@ public class PullTab : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             
             // A press no longer than clickTime counts as a tap and toggles; longer drags decide by
             // direction.
-            if (Time.time - pointerDownTime <= clickTime)
+            if (Time.unscaledTime - pointerDownTime <= clickTime)
                 SetUpState(!isUp);
             else
             {

@@ -13,7 +13,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
     private static IExtensionProvider storeExtensionProvider;
 
     private string[] packIDs;
-    private PurchaseResult buyCallback;
+    private static PurchaseResult buyCallback;
     private PurchaseResult restoreCallback;
 
     private void Awake()

@@ -9,11 +9,11 @@ public class RandomRotation : MonoBehaviour
 
     void Start()
     {
-        // Only the z angle is randomized; x and y keep their current world values.
+        // Only the z angle is randomized; x and y keep their current local values.
         transform.localRotation = Quaternion.Euler(new Vector3()
         {
-            x = transform.eulerAngles.x,
-            y = transform.eulerAngles.y,
+            x = transform.localEulerAngles.x,
+            y = transform.localEulerAngles.y,
             z = Random.Range(minRotation, maxRotation)
         });
     }

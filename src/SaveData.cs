@@ -77,9 +77,10 @@ public class SaveData : MonoBehaviour
     private static void SaveFile(string path, object data)
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Create(Path.Combine(Application.persistentDataPath, path));
-        bf.Serialize(file, data);
-        file.Close();
+        using (FileStream file = File.Create(Path.Combine(Application.persistentDataPath, path)))
+        {
+            bf.Serialize(file, data);
+        }
     }
 
     private static object LoadFile(string path)
@@ -97,7 +98,7 @@ public class SaveData : MonoBehaviour
         {
             save = bf.Deserialize(file);
         }
-        catch (SerializationException)
+        catch (Exception)
         {
             save = null;
         }

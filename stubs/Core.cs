@@ -320,6 +320,7 @@ public static class Frame
         Time.unscaledDeltaTime = seconds;
         Time.deltaTime = seconds * Time.timeScale;
         Time.time += Time.deltaTime;
+        Time.unscaledTime += seconds;
         Engine.frame++;
 
         Component[] starts = Engine.pendingStart.ToArray();
@@ -370,7 +371,7 @@ public static class Frame
         Engine.coroutines.Clear();
         Engine.nextFrame.Clear();
         Engine.frame = 0;
-        Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+        Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.unscaledTime = 0f;
         Time.timeScale = 1f;
     }
 }

@@ -152,6 +152,7 @@ public static class Time
     public static float time { get; internal set; }
     public static float deltaTime { get; internal set; }
     public static float unscaledDeltaTime { get; internal set; }
+    public static float unscaledTime { get; internal set; }
     public static float timeScale { get; set; } = 1f;
 }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -142,6 +143,14 @@ public class MenuTests
 
         Host.Run("click ErrorCloser");
         Assert.DoesNotContain("(input blocked)", Host.Run("show"));
+
+        // The store stays set up when the scene is loaded again; the new shop still hears its answer.
+        SceneManager.LoadSceneAsync("MainScene");
+        Host.Wait(1f);
+        Host.Run("click EventMenuTab");
+        Host.Run("click EventMenu/BuyDescription");
+        Find<BuyPackPopup>().BuyPack();
+        Assert.Contains("Text: " + Text("BuyErrorTitle"), Host.Run("wait 0.5"));
     }
 
     [Fact]

@@ -28,6 +28,11 @@ public class RoleLoopTests
         Assert.Equal(new[] { blue.playerName }, ListedOnRoleScreen(reds[0]));
         Assert.Equal(new[] { reds[0].playerName, blue.playerName }.OrderBy(name => name), ListedOnRoleScreen(reds[1]));
         Assert.Contains(Localizer.Singleton.GetString("RoleScreenMore"), Host.CurrentScreen().GetComponent<RoleScreen>().otherInfectedText.text);
+
+        // On a private screen the share label slides out and is switched off.
+        Host.Wait(0.5f);
+        Assert.False(game.shareLabel.gameObject.activeSelf);
+        Assert.True(game.hideScreenLabel.gameObject.activeSelf);
     }
 
     [Fact]
@@ -86,6 +91,11 @@ public class EventScreenTests
 
         game = PlayAnnsEvent("Hunter", null, "Bob");
         Assert.Same(Bob, game.hunterTarget);
+
+        // Six at the table: five entries in a grid of two columns, the second row mirrored.
+        TestGame.StartWithOnly("Brig", 1, "ann", "bob", "cid", "dan", "eve", "fay");
+        TestGame.Advance("Brig");
+        Assert.Equal(new[] { 1f, 1f, -1f, -1f, 1f }, Host.CurrentScreen().GetComponentsInChildren<PlayerPickerOrientation>().Select(entry => TestGame.Get<RectTransform>(entry, "text").localScale.x));
 
         game = PlayAnnsEvent("Power", null, "Bob");
         game.VoteForPlayer(TestGame.Player("Cid"), Bob);
@@ -194,6 +204,13 @@ public class EventScreenTests
         game.voteKilledPlayer = null;
         Assert.False(Ann.HasWon());
 
+        // With every other player an Ambassador, one of them is taken.
+        game = TestGame.StartWithOnly("Grudge");
+        foreach (Player player in game.GetPlayers().Where(player => player != Ann))
+            player.AddStatusEffect("Ambassador");
+        TestGame.Advance("Grudge");
+        Assert.NotSame(Ann, game.targetPlayer);
+
         game = TestGame.StartWithOnly("Infatuation");
         TestGame.Advance("Infatuation");
         game.voteKilledPlayer = game.targetPlayer;
@@ -216,6 +233,7 @@ public class EventScreenTests
         Assert.Contains("Instructions: " + game.GetEventData("Defect")["InstructionsLoyalist"].AsString, Host.Run("show"));
         Host.Run("tap");
         Assert.Equal(before, Ann.playerFaction);
+        Assert.DoesNotContain(Ann.StatusEffects, tag => tag.EndsWith("Defector"));
     }
 
     [Fact]
@@ -331,7 +349,7 @@ public class VoteAndResultTests
         Assert.Equal("StartScreen", TestGame.Screen());
 
         Host.Run("start Fay Gus Hal Ivy Jon");
-        Text[] overview = TestGame.Get<Transform>(GameManager.Singleton, "overviewList").GetComponentsInChildren<Text>();
+        Text[] overview = TestGame.Get<Transform>(GameManager.Singleton, "overviewList").GetComponentsInChildren<Text>(true);
         Assert.Equal(new[] { "- Fay", "- Gus", "- Hal", "- Ivy", "- Jon" }, overview.Where(text => text.text.StartsWith("- ")).Select(text => text.text));
         Assert.StartsWith("1. ", overview.First(text => char.IsDigit(text.text[0])).text);
     }
