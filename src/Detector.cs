@@ -13,14 +13,14 @@ public class Detector : Event
 
 	public override void Continue()
 	{
-		Player[] target = picker.GetPickedPlayers();
+		Player[] targets = picker.GetPickedPlayers();
 		// With fewer than two picks, targetPlayer is left as it was.
-		if (target.Length > 1)
+		if (targets.Length > 1)
 		{
-			GameManager.Singleton.targetPlayer = target[0];
-			if (target[1].CheckFaction() == Faction.Red)
+			GameManager.Singleton.targetPlayer = targets[0];
+			if (targets[1].CheckFaction() == Faction.Red)
 			{
-				GameManager.Singleton.targetPlayer = target[1];
+				GameManager.Singleton.targetPlayer = targets[1];
 			}
 		}
 		base.Continue();

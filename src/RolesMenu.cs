@@ -62,10 +62,10 @@ public class RolesMenu : MonoBehaviour
             var newRoleEntry = Instantiate(roleEntry);
             newRoleEntry.transform.SetParent(rolesLayout, false);
             newRoleEntry.GetComponent<SetMenuButton>().SetItemData(role, SetMenuButton.ItemType.Role);
-            var closeureRoleData = role;
+            var closureRoleData = role;
             newRoleEntry.GetComponentInChildren<Button>().onClick.AddListener(() =>
             {
-                SelectRole(closeureRoleData);
+                SelectRole(closureRoleData);
                 selectionIndicator.transform.SetParent(newRoleEntry.transform, false);
             });
 
