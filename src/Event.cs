@@ -13,9 +13,9 @@ public class Event : Screen
 		hasPlayerTag = true;
 		hasEventHeading = true;
 
-		// A limit of zero or less, together with hasTimer, becomes 60.
+		// A limit of zero or less, together with hasTimer, becomes Globals.EVENT_TIME.
 		if (screenTimeLimit <= 0 && hasTimer)
-			screenTimeLimit = 60;
+			screenTimeLimit = Globals.EVENT_TIME;
 
 		// Read in Awake, so it reflects the player active when the screen was created.
 		eventData = GameManager.Singleton.GetActivePlayerEventData();
