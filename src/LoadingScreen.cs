@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections;
-using MiniJSON;
 
 /// <summary>
 /// Shows the logo, then the title elements, then starts loading the main scene in the background.
